@@ -314,6 +314,7 @@ namespace BriviZo
                 catch
                     {
                     FeedBacker.FeedBack("Fehler in der Kommunikation. Gebe Verbindung auf.");
+                    Rec = "";
                     derSocket.Close();
                     derStrom.Close();
                     derLeser.Close();
