@@ -130,8 +130,8 @@ namespace ZalneTec
             if(!Directory.Exists(ordner))    
                 return;
             string pfad = ordner;
-            if(!pfad.EndsWith("\\"))
-                pfad+="\\";
+            if(!pfad.EndsWith(Path.DirectorySeparatorChar.ToString()))
+                pfad+=Path.DirectorySeparatorChar;
             pfad += System.DateTime.Today.Year.ToString() + "-" + System.DateTime.Today.Month.ToString(@"00") + "-" + System.DateTime.Today.Day.ToString(@"00") + "_" + System.DateTime.Now.Hour.ToString(@"00") + "-" + System.DateTime.Now.Minute.ToString(@"00") + "-" + System.DateTime.Now.Second.ToString(@"00") + "_Log.txt";
             SCH = new StreamWriter(pfad);
             SCH.WriteLine(System.DateTime.Now.Year.ToString(@"0000") + "-" + System.DateTime.Now.Month.ToString(@"00") + "-" + System.DateTime.Now.Day.ToString(@"00") + " " + System.DateTime.Now.ToLongTimeString() + " Log erstellt.");
