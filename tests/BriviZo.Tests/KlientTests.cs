@@ -164,6 +164,15 @@ namespace BriviZo.Tests
             }
 
         [Fact]
+        public void ServerWeg()
+            {
+            Verbinde();
+            Gegenstelle.Close();
+            Warte(() => !CLImain.EmpfangsDienst.IsAlive);
+            Assert.Contains("Fehler in der Kommunikation. Gebe Verbindung auf.", Fenster.tFeedback.Text);
+            }
+
+        [Fact]
         public void SchliessenTrennt()
             {
             Verbinde();

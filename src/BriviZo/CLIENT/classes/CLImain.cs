@@ -303,7 +303,8 @@ namespace BriviZo
                 try
                     {
                     Byte[] In = new Byte[2048];
-                    derStrom.Read(In, 0, In.Length);
+                    if (derStrom.Read(In, 0, In.Length) == 0)
+                        throw new IOException();
                     Rec = System.Text.Encoding.UTF8.GetString(In).Trim(new char[] { '\n', '\r', '\0' });
                     if (!Rec.Contains("QUESTION"))
                         FeedBacker.FeedBack("REC.: " + Rec, FeedBacker.ZeitStempel.Uhrzeit);
