@@ -33,11 +33,17 @@ namespace BriviZo.Tests
 
         public void Dispose()
             {
-            Fenster.Close();
-            Fenster.Dispose();
+            Schliesse();
             Server.Stop();
             if (Gegenstelle != null)
                 Gegenstelle.Close();
+            }
+
+        private void Schliesse()
+            {
+            if (!Fenster.IsDisposed)
+                Fenster.Close();
+            Warte(() => Fenster.IsDisposed);
             }
 
         private void Verbinde()
@@ -119,7 +125,7 @@ namespace BriviZo.Tests
             Assert.True(Zeigt(Gezeigt));
             Assert.Null(CLImain.LoesungTZ);
             Antworte("7");
-            Fenster.Close();
+            Schliesse();
             Warte(() => Hat("DISCONNECT;"));
             Assert.Equal("CONNECT|Anna;ANSWER|" + Antwort + ";DISCONNECT;", Empfangen);
             }
@@ -142,7 +148,7 @@ namespace BriviZo.Tests
             Warte(() => CLImain.derZustand == CLImain.Zustand.NachDemSpiel);
             DateTime Bis = DateTime.Now.AddSeconds(5.5);
             Warte(() => DateTime.Now > Bis);
-            Fenster.Close();
+            Schliesse();
             Bitmap B = CLImain.dasBild.BitMp;
             bool Gelb = false;
             for (int x = 0; x < B.Width; x += 2)
@@ -178,7 +184,7 @@ namespace BriviZo.Tests
             Verbinde();
             Schicke("STARTGAME;");
             Warte(() => CLImain.derZustand == CLImain.Zustand.ImSpiel);
-            Fenster.Close();
+            Schliesse();
             Assert.False(CLImain.EmpfangsDienst.IsAlive || CLImain.SpielAblaufDienst.IsAlive);
             Warte(() => Hat("DISCONNECT;"));
             }

@@ -15,6 +15,7 @@ namespace BriviZo
         public PictureBox Bildbox = new PictureBox();
         public TextBox tAntwort = new TextBox();
         public TextBox tFeedback = new TextBox();
+        private System.Windows.Forms.Timer Schliesser = new System.Windows.Forms.Timer { Interval = 50 };
 
         public KlientFenster()
             {
@@ -48,13 +49,17 @@ namespace BriviZo
             FeedBacker.SetFeedbackBox(tFeedback);
 
             Controls.AddRange(new Control[] { tAdresse, CLImain.tSpielername, bVerbinden, Bildbox, tAntwort, tFeedback });
+            Schliesser.Tick += (s, e) => { Schliesser.Stop(); Close(); };
             FormClosing += (s, e) =>
                 {
-                if ((CLImain.EmpfangsDienst != null) && CLImain.EmpfangsDienst.IsAlive)
+                if (CLImain.keepEmpfangAlive && (CLImain.EmpfangsDienst != null) && CLImain.EmpfangsDienst.IsAlive)
                     CLImain.BearbeiteServerBefehl("DISCONNECT");
-                foreach (Thread T in new Thread[] { CLImain.EmpfangsDienst, CLImain.SpielAblaufDienst, CLImain.AuswertungsDienst })
-                    while ((T != null) && T.IsAlive)
-                        Application.DoEvents();
+                // Die Dienste rufen das Fenster per Invoke: erst schliessen, wenn sie beendet sind.
+                if (new Thread[] { CLImain.EmpfangsDienst, CLImain.SpielAblaufDienst, CLImain.AuswertungsDienst }.Any(T => (T != null) && T.IsAlive))
+                    {
+                    e.Cancel = true;
+                    Schliesser.Start();
+                    }
                 };
             }
 
