@@ -37,7 +37,7 @@ namespace BriviZo
         public static string MeinSpielerName = "";
         public static ArrayList Klienten = new ArrayList();
 
-        public static ArrayList Nachrichten = new ArrayList();
+        public static ArrayList Nachrichten = ArrayList.Synchronized(new ArrayList());
 
         public static string Rangliste = "";
 
@@ -72,7 +72,7 @@ namespace BriviZo
                 ArrayList NachrichtenKopieC;
                 try
                     {
-                    NachrichtenKopieC = new ArrayList(Nachrichten);
+                    lock (Nachrichten.SyncRoot) NachrichtenKopieC = new ArrayList(Nachrichten);
                     }
                 catch
                     {
@@ -85,10 +85,11 @@ namespace BriviZo
                     Z.ZeigDich(dasBild);
                     if (Z.ZustAkt == TextZoomer.Zustand.IstFertig) Nachrichten.Remove(Z);
                     }
-                if (LoesungTZ != null)
+                TextZoomer LoesungTZKopie = LoesungTZ;
+                if (LoesungTZKopie != null)
                     {
-                    LoesungTZ.ZeigDich(dasBild);
-                    if (LoesungTZ.ZustAkt == TextZoomer.Zustand.IstFertig) LoesungTZ = null;
+                    LoesungTZKopie.ZeigDich(dasBild);
+                    if (LoesungTZKopie.ZustAkt == TextZoomer.Zustand.IstFertig) LoesungTZ = null;
                     }
 
                 if (AufgabenZeitStopp > System.DateTime.Now)
