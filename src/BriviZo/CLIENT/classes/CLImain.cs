@@ -211,6 +211,7 @@ namespace BriviZo
             if (Parts[0] == "STARTGAME")
                 {
                 derZustand = Zustand.ImSpiel;
+                if (AuswertungsDienst != null) AuswertungsDienst.Join();
                 Nachrichten.Add(new TextZoomer("Runde beginnt", BildBreite + 150, BildHoehe / 2, -150, BildHoehe / 2, 32, Color.Yellow, System.DateTime.Now.AddSeconds(0), System.DateTime.Now.AddSeconds(4)));
                 SpielAblaufDienst = new Thread(MachSachen);
                 SpielAblaufDienst.Start();
@@ -220,6 +221,7 @@ namespace BriviZo
                 if (derZustand == Zustand.ImSpiel)
                     {
                     derZustand = Zustand.NachDemSpiel;
+                    SpielAblaufDienst.Join();
                     AuswertungsDienst = new Thread(ZeigeDieAuswertung);
                     AuswertungsDienst.Start();
                     }
