@@ -95,9 +95,13 @@ namespace BriviZo.Tests
         public void VerbindenUndName()
             {
             Verbinde();
-            Schicke("NAME|Berta;");
-            Warte(() => Fenster.Text == "Berta - IO NetKopfrechnen");
-            Assert.Equal("Berta", CLImain.tSpielername.Text);
+            // der Befehl kommt in zwei Teilen an, getrennt mitten im "ü"
+            byte[] Name = Encoding.UTF8.GetBytes("NAME|Jürgen;");
+            Gegenstelle.Send(Name, 7, SocketFlags.None);
+            Warte(() => Fenster.tFeedback.Text.Contains("REC.:"));
+            Gegenstelle.Send(Name, 7, Name.Length - 7, SocketFlags.None);
+            Warte(() => Fenster.Text == "Jürgen - IO NetKopfrechnen");
+            Assert.Equal("Jürgen", CLImain.tSpielername.Text);
             Assert.Equal("127.0.0.1", File.ReadAllText("BriviZo.cfg"));
             }
 

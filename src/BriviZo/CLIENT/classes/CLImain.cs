@@ -301,14 +301,21 @@ namespace BriviZo
         public static void DienstFuerEmpfang()
             {
             string Rec = "";
+            string Rest = "";
+            System.Text.Decoder Dekodierer = System.Text.Encoding.UTF8.GetDecoder();
             while (keepEmpfangAlive)
                 {
                 try
                     {
                     Byte[] In = new Byte[2048];
-                    if (derStrom.Read(In, 0, In.Length) == 0)
+                    int Anzahl = derStrom.Read(In, 0, In.Length);
+                    if (Anzahl == 0)
                         throw new IOException();
-                    Rec = System.Text.Encoding.UTF8.GetString(In).Trim(new char[] { '\n', '\r', '\0' });
+                    char[] Zeichen = new char[Anzahl];
+                    Rest += new string(Zeichen, 0, Dekodierer.GetChars(In, 0, Anzahl, Zeichen, 0));
+                    // nur vollständige, mit ";" beendete Befehle bearbeiten, der Rest wartet auf den nächsten Empfang
+                    Rec = Rest.Substring(0, Rest.LastIndexOf(';') + 1).Trim(new char[] { '\n', '\r', '\0' });
+                    Rest = Rest.Substring(Rest.LastIndexOf(';') + 1);
                     if (!Rec.Contains("QUESTION"))
                         FeedBacker.FeedBack("REC.: " + Rec, FeedBacker.ZeitStempel.Uhrzeit);
                     else
