@@ -33,8 +33,8 @@ namespace ZalneTec
             {
             if (w)
                 {
-                double startzeit = System.DateTime.Now.TimeOfDay.TotalMilliseconds;
-                while ((System.DateTime.Now.TimeOfDay.TotalMilliseconds - startzeit) <= ms)
+                System.DateTime startzeit = System.DateTime.Now;
+                while ((System.DateTime.Now - startzeit).TotalMilliseconds <= ms)
                     {
                     Application.DoEvents();
                     }
@@ -56,7 +56,7 @@ namespace ZalneTec
             }
         public static void RestZeitAngebenSlow(string h, double f, RestZeitAngabe a, double s)
             {
-            if (System.DateTime.Now.TimeOfDay.TotalSeconds - restzeitU.TimeOfDay.TotalSeconds >= s)
+            if ((System.DateTime.Now - restzeitU).TotalSeconds >= s)
                 {
                 RestZeitAngeben(h, f, a);
                 restzeitU = System.DateTime.Now;
@@ -160,7 +160,7 @@ namespace ZalneTec
             }
         public static void TickSlow(string t, double s)
             {
-            if (System.DateTime.Now.TimeOfDay.TotalSeconds - tickerU.TimeOfDay.TotalSeconds >= s)
+            if ((System.DateTime.Now - tickerU).TotalSeconds >= s)
                 {
                 Tick(t);
                 tickerU = System.DateTime.Now;
