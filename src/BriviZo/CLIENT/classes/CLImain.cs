@@ -314,8 +314,9 @@ namespace BriviZo
                     char[] Zeichen = new char[Anzahl];
                     Rest += new string(Zeichen, 0, Dekodierer.GetChars(In, 0, Anzahl, Zeichen, 0));
                     // nur vollständige, mit ";" beendete Befehle bearbeiten, der Rest wartet auf den nächsten Empfang
-                    Rec = Rest.Substring(0, Rest.LastIndexOf(';') + 1).Trim(new char[] { '\n', '\r', '\0' });
-                    Rest = Rest.Substring(Rest.LastIndexOf(';') + 1);
+                    int Ende = Rest.LastIndexOf(';') + 1;
+                    Rec = Rest.Substring(0, Ende).Trim(new char[] { '\n', '\r', '\0' });
+                    Rest = Rest.Substring(Ende);
                     if (!Rec.Contains("QUESTION"))
                         FeedBacker.FeedBack("REC.: " + Rec, FeedBacker.ZeitStempel.Uhrzeit);
                     else
