@@ -332,16 +332,16 @@ namespace BriviZo
                     derLeser.Close();
                     keepEmpfangAlive = false;
                     }
-                string[] Nachrichten = Rec.Split(";".ToCharArray());
-                for (int i = 0; i < Nachrichten.Length; i++)
+                string[] Befehle = Rec.Split(";".ToCharArray());
+                for (int i = 0; i < Befehle.Length; i++)
                     {
                     try
                         {
-                        keepEmpfangAlive &= BearbeiteServerBefehl(Nachrichten[i]);
+                        keepEmpfangAlive &= BearbeiteServerBefehl(Befehle[i]);
                         }
                     catch
                         {
-                        FeedBacker.FeedBack("Fehler bei Befehl \"" + Nachrichten[i] + "\"");
+                        FeedBacker.FeedBack("Fehler bei Befehl \"" + Befehle[i] + "\"");
                         }
                     }
 
