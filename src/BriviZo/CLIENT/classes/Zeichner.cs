@@ -18,10 +18,10 @@ namespace BriviZo
             int y = 150;
             int Groess = 40;
             float an = (float)(360.0 - f * 360);
-            System.Drawing.Pen Sift = new Pen(Color.LightGray, 8);
+            System.Drawing.Pen Stift = new Pen(Color.LightGray, 8);
             try
                 {
-                Z.G.DrawArc(Sift, x - Groess / 2, y - Groess/2, Groess, Groess, -90, - an);
+                Z.G.DrawArc(Stift, x - Groess / 2, y - Groess/2, Groess, Groess, -90, - an);
                 }
             catch
                 {
