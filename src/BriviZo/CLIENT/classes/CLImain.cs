@@ -113,7 +113,7 @@ namespace BriviZo
             {
             ArrayList TextZeugZ = new ArrayList();
             string T = "";
-            int Bsen = 0;
+            int TextBreite = 0;
             int size = 16;
             int zuschub = 0;
             Color Col;
@@ -130,7 +130,7 @@ namespace BriviZo
                 for (int i = 1; i < Zeilen.Length-1; i += 3)
                     {
                     T = Convert.ToInt32((i-1) / 3 + 1) + ". Platz: " + Zeilen[i + 0] + " mit " + Zeilen[i + 1] + " Richtigen und " + Zeilen[i + 2] + " Zeitbonus";
-                    Bsen = (int)(dasBild.G.MeasureString(T, new System.Drawing.Font("Arial", (float)size)).Width);
+                    TextBreite = (int)(dasBild.G.MeasureString(T, new System.Drawing.Font("Arial", (float)size)).Width);
                     TextZeugZ.Add(new TextZoomer(T, BildBreite / 2, BildHoehe+40, BildBreite / 2, -40.0, size, size, size, Col, System.DateTime.Now.AddSeconds(zuschub + 1.0 * (i - 1) / 4), System.DateTime.Now.AddSeconds(zuschub + 1.0 * (i - 1) / 4 + 10)));
                     }
 
