@@ -129,8 +129,8 @@ namespace BriviZo
 
                 for (int i = 1; i < Zeilen.Length-1; i += 3)
                     {
-                    T = Convert.ToInt32((i-1) / 3 + 1) + ". Platz: " + Zeilen[i + 0] + " mit " + Zeilen[i + 1] + " Richtigen und " + Zeilen[i + 2] + " Zeitbonus";
-                    TextBreite = (int)(dasBild.G.MeasureString(T, new System.Drawing.Font("Arial", (float)size)).Width);
+                    T = ((i-1) / 3 + 1) + ". Platz: " + Zeilen[i + 0] + " mit " + Zeilen[i + 1] + " Richtigen und " + Zeilen[i + 2] + " Zeitbonus";
+                    TextBreite = (int)(dasBild.G.MeasureString(T, new System.Drawing.Font("Arial", size)).Width);
                     TextZeugZ.Add(new TextZoomer(T, BildBreite / 2, BildHoehe+40, BildBreite / 2, -40.0, size, size, size, Col, System.DateTime.Now.AddSeconds(zuschub + 1.0 * (i - 1) / 4), System.DateTime.Now.AddSeconds(zuschub + 1.0 * (i - 1) / 4 + 10)));
                     }
 
@@ -235,7 +235,7 @@ namespace BriviZo
                 {
                 System.DateTime StartZE = System.DateTime.Now;
                 if (StartZE < NachrichtenStartZeit) StartZE = NachrichtenStartZeit;
-                    var TZ = new TextZoomer(Parts[1], dasBild.BitMp.Width / 1, 70, 0, 70, 20, 20, 20, System.Drawing.Color.Black, System.Drawing.Color.White, System.Drawing.Color.Black, StartZE, StartZE.AddSeconds(6));
+                    var TZ = new TextZoomer(Parts[1], dasBild.BitMp.Width, 70, 0, 70, 20, 20, 20, System.Drawing.Color.Black, System.Drawing.Color.White, System.Drawing.Color.Black, StartZE, StartZE.AddSeconds(6));
                 NachrichtenStartZeit = StartZE.AddSeconds(1.0 * Parts[1].Length / 10);
                 Nachrichten.Add(TZ);
                 }
